@@ -1,0 +1,153 @@
+using System;
+using System.Data;
+using System.Collections;
+using System.Diagnostics;
+using Excel = Microsoft.Office.Interop.Excel;
+using ExcelX;
+using ReflectionStudio.Core.Events;
+
+using System.Collections.Generic;
+
+using System.Windows;
+using System.Windows.Controls;
+
+using ReflectionStudio.Core.Database;
+using ReflectionStudio.Core.Database.DataSets;
+using ReflectionStudio.Core.Entities;
+using ReflectionStudio.Core.Environments;
+using ReflectionStudio.Core.Helpers;
+using ReflectionStudio.Core.HighLightCellGrid;
+using ReflectionStudio.Components.UserControls;
+using ReflectionStudio.Components.UserControls.UIEntities;
+using ReflectionStudio.Components.Command;
+using ReflectionStudio.Shell.Forms;
+
+namespace WPFExcelReport
+{
+    public class AB45GAAUFReport : BaseReport
+    {
+        private string ABPAUFFKRS;
+        private string ABPAUFFLFD;
+        private string ABPAUFFPOS;
+        private string strCompany = "ZENVAREL";
+        private string strExcelFile = "";
+        private string sheetName = "";
+        private string Standard = "AB45GAAUF";
+        private string filePath = "C:\\intex.w\\Report\\ZENVAREL\\ZENVARELPlanningReport.xls";
+
+
+        public AB45GAAUFReport()
+        {
+        }
+
+
+
+        /// <summary>
+        /// 在构造函数中初始 Columns
+        /// </summary>
+        public AB45GAAUFReport(Dictionary<string, object> dicParamater)
+            : base(dicParamater)
+        {
+            ABPAUFFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
+            ABPAUFFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
+            ABPAUFFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
+
+            strCompany = dicParamater["Company"].ToString().Trim();
+            strExcelFile = dicParamater["ExcelFile"].ToString().Trim();
+
+            strExcelFile = "ZENVAREL\\ZENVARELPlanningReport.xls";
+            columns.Add("ORDERNO");
+            columns.Add("FACTORY");
+            columns.Add("ORDERDAT");
+            columns.Add("ARTICLE");
+            columns.Add("ORDERQTY");
+            columns.Add("YARN");
+            columns.Add("YARNDES");
+            columns.Add("COLORDES");
+            columns.Add("SPPART");
+            columns.Add("REQWEI");
+            columns.Add("ALLWEI");
+
+        }
+
+        public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        {
+            try
+            {
+                int x = xStart;
+                int y = yStart;
+                DataTable dtSource = setSoruce.Tables["AB45GAAUF"];
+
+                foreach (DataRow dr in dtSource.Rows)
+                {
+                    y = yStart;
+                    foreach (string C in columns)
+                    {
+                        exAgent.SetCellValue(x, y, dr[C].ToString(), false);
+                        y = y + 1;
+                    }
+                    x = x + 1;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                ReflectionStudio.Core.Events.Tracer.Error(ex.StackTrace, ex);
+            }
+        }
+
+        private void HideNullRows()
+        {
+            int x, x1, x2, y1, y2, UA;
+            try
+            {
+                UA = 0;
+                x1 = 1;
+                x2 = 1;
+                object GGG = exAgent.GetCellValue(1, 1);
+                x1 = 1;
+                x2 = 500;
+                y1 = 1;
+                y2 = 2;
+
+                for (x = x1; x <= x2; x++)
+                {
+                    GGG = exAgent.GetRangeValue(x, x, y1, y2).Trim();
+                    if ((string)GGG == "")
+                    {
+                        UA = UA + 1;
+                        exAgent.HideRows(x, y1, x, y2);
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Tracer.Error(ex.StackTrace, ex);
+            }
+        }
+
+
+        public override void WriteExcelReport(string fileType)
+        {
+            string fileExcel = "";
+            string strWorkSheetName = "";
+            string strStandard = "AB45GAAUF";
+
+            strExcelFile = "ZENVAREL\\ZENVARELPlanningReport.xls";
+            string strTemplatePath = "C:\\intex.w\\Report\\" + strExcelFile;
+
+            exAgent.Open(strTemplatePath);
+            exAgent.Company = strCompany;
+            exAgent.strExcelFile = strExcelFile;
+
+
+            //First Create new Sheet
+            fileExcel = "浆纱配纱情况" + ABPAUFFKRS + "-" + ABPAUFFLFD + "-" + ABPAUFFPOS + ".xls";
+            strWorkSheetName = ABPAUFFKRS + "-" + ABPAUFFLFD + "-" + ABPAUFFPOS;
+            exAgent.CreateNewSheet(fileExcel, strStandard, strWorkSheetName, "", "");
+
+            this.FillInExcelData(columns, dsSource, 4, 1);
+
+            base.WriteExcelReport(fileType);
+        }
+    }
+}
