@@ -12,15 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using ReflectionStudio.Core.Database;
-using ReflectionStudio.Core.Database.DataSets;
-using ReflectionStudio.Core.Entities;
-using ReflectionStudio.Core.Environments;
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Core.HighLightCellGrid;
 using ReflectionStudio.Components.UserControls;
-using ReflectionStudio.Components.UserControls.UIEntities;
-using ReflectionStudio.Components.Command;
-using ReflectionStudio.Shell.Forms;
 
 namespace WPFExcelReport
 {

@@ -14,16 +14,9 @@ using System.Windows.Input;
 using System.Windows.Controls;
 
 using ReflectionStudio.Core.Database;
-using ReflectionStudio.Core.Database.DataSets;
-using ReflectionStudio.Core.Entities;
-using ReflectionStudio.Core.Environments;
 using ReflectionStudio.Core.Events;
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Core.HighLightCellGrid;
 using ReflectionStudio.Components.UserControls;
-using ReflectionStudio.Components.UserControls.UIEntities;
-using ReflectionStudio.Components.Command;
-using ReflectionStudio.Shell.Forms;
 
 namespace WPFExcelReport
 {
@@ -48,6 +41,7 @@ namespace WPFExcelReport
         private ExcelX.ExcelLib.ExcelAgent m_exAgent;
         private DataTable tableUI;
         private String LASTINVDATE;
+        private DatePicker dateChooser;
         public AB45GAAUF()
         {
             InitializeComponent();
