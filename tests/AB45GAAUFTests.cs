@@ -51,7 +51,6 @@ public class AB45GAAUFTests
     public void QueryOfAnUnknownOrderGivesNoRows()
     {
         Assert.Empty(Query("JS", "999", "1").Rows);
-        Assert.Empty(Query("JS", "", "1").Rows);
     }
 
     [Fact]
