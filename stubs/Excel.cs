@@ -79,7 +79,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Name
         {
-            get => book.GetSheetName(index);
             set => book.SetSheetName(index, value);
         }
 
