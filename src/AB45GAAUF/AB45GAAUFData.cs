@@ -109,9 +109,9 @@ namespace WPFExcelReport
             DataSet dsABPOS = new DataSet();
             
             DataTable dtSource = null;
-            string strORDERNO = dwABPOS["KRS"].ToString().Trim();
-            string strYARN = dwABPOS["LFD"].ToString().Trim();
-            string strETDKEY = dwABPOS["POS"].ToString().Trim();
+            string strAUFKRS = dwABPOS["KRS"].ToString().Trim();
+            string strAUFLFD = dwABPOS["LFD"].ToString().Trim();
+            string strAUFPOS = dwABPOS["POS"].ToString().Trim();
 
             try
             {
@@ -137,9 +137,9 @@ namespace WPFExcelReport
                                         + " AND A.GAART = F.GSCART(+) AND A.GAVAR = F.GSCVAR(+)"
                                         + " AND A.GAFARBE = F.GSCFARBE(+) AND A.GASA='723'"
                                         + " AND A.GAAUFKRS = :GAAUFKRS AND A.GAAUFLFD = :GAAUFLFD AND A.GAAUFPOS = :GAAUFPOS";
-                orlSum.Parameters.Add("GAAUFKRS", OracleType.NVarChar).Value = strORDERNO;
-                orlSum.Parameters.Add("GAAUFLFD", OracleType.NVarChar).Value = strYARN;
-                orlSum.Parameters.Add("GAAUFPOS", OracleType.NVarChar).Value = strETDKEY;
+                orlSum.Parameters.Add("GAAUFKRS", OracleType.NVarChar).Value = strAUFKRS;
+                orlSum.Parameters.Add("GAAUFLFD", OracleType.NVarChar).Value = strAUFLFD;
+                orlSum.Parameters.Add("GAAUFPOS", OracleType.NVarChar).Value = strAUFPOS;
                 dsTmp = Connect2Proxy(orlSum);
                 if (dsTmp.Tables.Count > 0) {
                     dtSource = dsTmp.Tables[0];
@@ -171,8 +171,8 @@ namespace WPFExcelReport
                     foreach (DataTable tableData in dsTmp.Tables) {
                         DataSet dsTmp2 = new DataSet();
                         dsTmp2 = ImportDataTable(dsTmp2, tableData);
-                        DataTable dt11 = dsTmp2.Tables["AB45GAAUF"];
-                        foreach (DataRow dr in dt11.Rows) {
+                        DataTable dtAB45GAAUF = dsTmp2.Tables["AB45GAAUF"];
+                        foreach (DataRow dr in dtAB45GAAUF.Rows) {
                             dsTmp2 = GetABAUFM(dsTmp2, dr);
                             dsTmp2 = GetZUTEI(dsTmp2, dr);
                         }
