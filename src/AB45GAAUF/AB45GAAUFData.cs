@@ -105,8 +105,6 @@ namespace WPFExcelReport
         {
             DataSet dtsOut = new DataSet();
             DataSet dsTmp = new DataSet();       //used to save data read from proxy
-            DataSet dsMix = new DataSet();
-            DataSet dsABPOS = new DataSet();
             
             DataTable dtSource = null;
             string strAUFKRS = dwABPOS["KRS"].ToString().Trim();
@@ -145,8 +143,6 @@ namespace WPFExcelReport
                     dtSource = dsTmp.Tables[0];
                     dtSource.TableName = "AB45GAAUF";
                     SetDefault(dtSource);
-                    string strTmpUTF8_First = "";
-                    string strTmpUTF8_Last = "";
 
                     foreach (DataRow dr in dtSource.Rows) {
                         String fieldName;
@@ -210,9 +206,9 @@ namespace WPFExcelReport
                 dsResult = Connect2Proxy(orlReadCommand);
                 if (dsResult.Tables.Count > 0)
                 {
-                    dsResult.Tables[0].TableName = "ABAUFM";
+                    dsResult.Tables[0].TableName = tableName;
                     string strArticle = "";
-                    foreach (DataRow dr in dsResult.Tables["ABAUFM"].Rows) {
+                    foreach (DataRow dr in dsResult.Tables[tableName].Rows) {
                         strArticle = strArticle + dr["ARTICLE"].ToString() + ";";
                     }                  
                     dwABPOS["ARTICLE"] = strArticle;
