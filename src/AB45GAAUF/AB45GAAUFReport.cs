@@ -19,9 +19,9 @@ namespace WPFExcelReport
 {
     public class AB45GAAUFReport : BaseReport
     {
-        private string ABPAUFFKRS;
-        private string ABPAUFFLFD;
-        private string ABPAUFFPOS;
+        private string ABPAUFKRS;
+        private string ABPAUFLFD;
+        private string ABPAUFPOS;
         private string strCompany = "ZENVAREL";
         private string strExcelFile = "";
         private string sheetName = "";
@@ -41,9 +41,9 @@ namespace WPFExcelReport
         public AB45GAAUFReport(Dictionary<string, object> dicParamater)
             : base(dicParamater)
         {
-            ABPAUFFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
-            ABPAUFFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
-            ABPAUFFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
+            ABPAUFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
+            ABPAUFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
+            ABPAUFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
 
             strCompany = dicParamater["Company"].ToString().Trim();
             strExcelFile = dicParamater["ExcelFile"].ToString().Trim();
@@ -63,13 +63,13 @@ namespace WPFExcelReport
 
         }
 
-        public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        public void FillInExcelData(ArrayList columns, DataSet setSource, int xStart = 2, int yStart = 1)
         {
             try
             {
                 int x = xStart;
                 int y = yStart;
-                DataTable dtSource = setSoruce.Tables["AB45GAAUF"];
+                DataTable dtSource = setSource.Tables["AB45GAAUF"];
 
                 foreach (DataRow dr in dtSource.Rows)
                 {
@@ -84,19 +84,17 @@ namespace WPFExcelReport
             }
             catch (System.Exception ex)
             {
-                ReflectionStudio.Core.Events.Tracer.Error(ex.StackTrace, ex);
+                Tracer.Error(ex.StackTrace, ex);
             }
         }
 
         private void HideNullRows()
         {
-            int x, x1, x2, y1, y2, UA;
+            int x, x1, x2, y1, y2, hiddenRows;
+            string rangeValue;
             try
             {
-                UA = 0;
-                x1 = 1;
-                x2 = 1;
-                object GGG = exAgent.GetCellValue(1, 1);
+                hiddenRows = 0;
                 x1 = 1;
                 x2 = 500;
                 y1 = 1;
@@ -104,10 +102,10 @@ namespace WPFExcelReport
 
                 for (x = x1; x <= x2; x++)
                 {
-                    GGG = exAgent.GetRangeValue(x, x, y1, y2).Trim();
-                    if ((string)GGG == "")
+                    rangeValue = exAgent.GetRangeValue(x, x, y1, y2).Trim();
+                    if (rangeValue == "")
                     {
-                        UA = UA + 1;
+                        hiddenRows = hiddenRows + 1;
                         exAgent.HideRows(x, y1, x, y2);
                     }
                 }
@@ -123,7 +121,6 @@ namespace WPFExcelReport
         {
             string fileExcel = "";
             string strWorkSheetName = "";
-            string strStandard = "AB45GAAUF";
 
             strExcelFile = "ZENVAREL\\ZENVARELPlanningReport.xls";
             string strTemplatePath = "C:\\intex.w\\Report\\" + strExcelFile;
@@ -134,9 +131,9 @@ namespace WPFExcelReport
 
 
             //First Create new Sheet
-            fileExcel = "浆纱配纱情况" + ABPAUFFKRS + "-" + ABPAUFFLFD + "-" + ABPAUFFPOS + ".xls";
-            strWorkSheetName = ABPAUFFKRS + "-" + ABPAUFFLFD + "-" + ABPAUFFPOS;
-            exAgent.CreateNewSheet(fileExcel, strStandard, strWorkSheetName, "", "");
+            fileExcel = "浆纱配纱情况" + ABPAUFKRS + "-" + ABPAUFLFD + "-" + ABPAUFPOS + ".xls";
+            strWorkSheetName = ABPAUFKRS + "-" + ABPAUFLFD + "-" + ABPAUFPOS;
+            exAgent.CreateNewSheet(fileExcel, Standard, strWorkSheetName, "", "");
 
             this.FillInExcelData(columns, dsSource, 4, 1);
 
