@@ -178,8 +178,6 @@ namespace WPFExcelReport
 
         public void GenerateReport(string PrintType)
         {
-            Process[] ExcelProcess = Process.GetProcessesByName("EXCEL");
-
             using (LongOperation lo = new LongOperation(this, "读取符合条件的记录"))
             {
                 //利用新的DATA计算PRINT的数据。
