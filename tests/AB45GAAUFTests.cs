@@ -10,7 +10,7 @@ using Xunit;
 
 public class AB45GAAUFTests
 {
-    private readonly OracleConnection oracleDB = new OracleConnection(null);
+    private readonly OracleConnection oracleDB = new OracleConnection();
     private readonly IntexReptServBLClient proxy = new IntexReptServBLClient();
 
     // As btnQuery_Click: the order number as typed, LFD and POS padded.

@@ -17,7 +17,7 @@ namespace WPFExcelReport
             var document = new AB45GAAUF();
             document.SetUp(new Dictionary<string, object>
             {
-                ["OracleDB"] = new OracleConnection(Environment.GetEnvironmentVariable("INTEX_DB")),
+                ["OracleDB"] = new OracleConnection(),
                 ["proxy"] = new IntexReptServBLClient(),
                 ["Company"] = "ZENVAREL",
                 ["ExcelFile"] = "ZENVAREL\\ZENVARELPlanningReport.xls",
